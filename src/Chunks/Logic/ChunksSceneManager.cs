@@ -36,6 +36,7 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
         public void InitializeElement()
         {
             _terrainManager = Container.GetElement<ITerrainSceneManager>(true);
+            _chunkStreamer = Container.GetElement<IChunkStreamer>(false);
 
             CreateMaxChunks();
         }
@@ -148,8 +149,8 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
         {
             float3 center = GetStreamerPosition();
 
-            // The list grows past 24 if needed; the default distance of 2 yields at most a 4 by 4
-            // block, so 16 entries.
+            // The list grows past 24 if needed; the default distance of 2 yields at most a 5 by 5
+            // block, so 25 entries.
             var result = new NativeList<int2>(24, Allocator.TempJob);
 
             var job = new ChunkJob
@@ -181,9 +182,7 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
             public NativeList<int2> Result;
 
             /// <summary>
-            /// The start of the range is inclusive and the end is exclusive, so the block is
-            /// asymmetric: with Distance 2 and center index 5, x runs from 3 to 6, and the center's
-            /// +2 neighbour is left out.
+            /// The block is centred: with Distance 2 and center index 5, x runs from 3 to 7.
             /// </summary>
             public void Execute()
             {
@@ -201,8 +200,8 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
                 // Clamped to Max; since the loop end is exclusive, the highest index produced is
                 // Max minus 1.
                 var end = new int2(
-                    math.min(centerIndex.x + Distance, Max.x),
-                    math.min(centerIndex.y + Distance, Max.y)
+                    math.min(centerIndex.x + Distance + 1, Max.x),
+                    math.min(centerIndex.y + Distance + 1, Max.y)
                 );
 
                 for (int z = start.y; z < end.y; z++)
