@@ -156,7 +156,6 @@ namespace ElleLia.VF.Terrain.Logic
 
                         var inverseColliderRotation = Quaternion.Inverse(boxCollider.transform.rotation);
                         var localPoint = inverseColliderRotation * (point - colliderCenter);
-                        localPoint /= p_data.Scale;
 
                         // The 0.51 factor, rather than 0.5, widens the test by 2% so cells on the
                         // boundary are also cleared.
@@ -213,9 +212,7 @@ namespace ElleLia.VF.Terrain.Logic
 
             for (int i = 0; i < corners.Length; i++)
             {
-                // The corners are already built from calcSize and are then scaled by calcSize
-                // again, so the box extends by size squared along each axis.
-                corners[i] = p_boxCollider.transform.position + colliderRotation * Vector3.Scale(corners[i], calcSize);
+                corners[i] = p_boxCollider.transform.position + colliderRotation * corners[i];
             }
 
             Vector3 boundsMin = corners[0];
