@@ -83,6 +83,8 @@ namespace UnityEngine
         public int alphamapWidth => alphamapResolution;
         public int alphamapHeight => alphamapResolution;
 
+        private float[,,] Alphamaps => _alphamaps ??= new float[alphamapResolution, alphamapResolution, terrainLayers.Length];
+
         public void SetDetailResolution(int p_detailResolution, int p_resolutionPerPatch)
         {
             detailWidth = p_detailResolution;
@@ -128,7 +130,6 @@ namespace UnityEngine
 
         public float[,,] GetAlphamaps(int p_x, int p_y, int p_width, int p_height)
         {
-            _alphamaps ??= new float[alphamapResolution, alphamapResolution, terrainLayers.Length];
             var alphamaps = new float[p_height, p_width, terrainLayers.Length];
             for (int z = 0; z < p_height; z++)
             {
@@ -136,7 +137,7 @@ namespace UnityEngine
                 {
                     for (int l = 0; l < terrainLayers.Length; l++)
                     {
-                        alphamaps[z, x, l] = _alphamaps[p_y + z, p_x + x, l];
+                        alphamaps[z, x, l] = Alphamaps[p_y + z, p_x + x, l];
                     }
                 }
             }
@@ -146,14 +147,13 @@ namespace UnityEngine
 
         public void SetAlphamaps(int p_x, int p_y, float[,,] p_map)
         {
-            _alphamaps ??= new float[alphamapResolution, alphamapResolution, terrainLayers.Length];
             for (int z = 0; z < p_map.GetLength(0); z++)
             {
                 for (int x = 0; x < p_map.GetLength(1); x++)
                 {
                     for (int l = 0; l < terrainLayers.Length; l++)
                     {
-                        _alphamaps[p_y + z, p_x + x, l] = p_map[z, x, l];
+                        Alphamaps[p_y + z, p_x + x, l] = p_map[z, x, l];
                     }
                 }
             }
