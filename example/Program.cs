@@ -9,15 +9,17 @@ namespace ElleLia.VF.Terrain.Example
 {
     public class ExampleChunk : IChunk
     {
-        public bool IsActive { get; private set; }
-
         public void OnUpdate(float p_deltaTime)
         {
         }
 
-        public void OnActive() => IsActive = true;
+        public void OnActive()
+        {
+        }
 
-        public void OnDeactive() => IsActive = false;
+        public void OnDeactive()
+        {
+        }
     }
 
     /// <summary>
@@ -78,15 +80,15 @@ namespace ElleLia.VF.Terrain.Example
                 Console.WriteLine($"  update {chunkManager.Updated.Length} cells");
             }
 
-            TerrainData terrainData = scene.Terrain.terrainData;
+            int GrassAtCollider() => scene.Terrain.terrainData.GetDetailLayer(250, 250, 1, 1, 0)[0, 0];
             var collider = new BoxCollider { size = new Vector3(10, 2, 10) };
             collider.transform.position = new Vector3(250, 0, 250);
             object publisher = "house";
-            Console.WriteLine($"grass at (250, 250) before the cut-off: {terrainData.GetDetailLayer(250, 250, 1, 1, 0)[0, 0]}");
+            Console.WriteLine($"grass at (250, 250) before the cut-off: {GrassAtCollider()}");
             scene.TerrainManager.CutoffDetails(publisher, new[] { collider });
-            Console.WriteLine($"grass at (250, 250) after the cut-off: {terrainData.GetDetailLayer(250, 250, 1, 1, 0)[0, 0]}");
+            Console.WriteLine($"grass at (250, 250) after the cut-off: {GrassAtCollider()}");
             scene.TerrainManager.RestorePublisherOriginalDetails(publisher);
-            Console.WriteLine($"grass at (250, 250) after the restore: {terrainData.GetDetailLayer(250, 250, 1, 1, 0)[0, 0]}");
+            Console.WriteLine($"grass at (250, 250) after the restore: {GrassAtCollider()}");
 
             foreach (Vector3 point in new[] { new Vector3(100, 0, 500), new Vector3(900, 0, 500) })
             {
