@@ -209,6 +209,7 @@ namespace UnityEngine
         public static float Abs(float p_value) => Math.Abs(p_value);
         public static int FloorToInt(float p_value) => (int)Math.Floor(p_value);
         public static int CeilToInt(float p_value) => (int)Math.Ceiling(p_value);
+        public static int Clamp(int p_value, int p_min, int p_max) => Math.Clamp(p_value, p_min, p_max);
     }
 
     public static class Random

@@ -67,7 +67,7 @@ namespace ElleLia.VF.Terrain.Tests
             Manager.CutoffDetails("second", new[] { Collider(270, 250) });
 
             Manager.RestorePublisherOriginalDetails("first");
-            Assert.Equal((1, 1, 0), (Grass(245, 245), Grass(254, 254), Grass(270, 250)));
+            Assert.Equal((1, 2, 1, 0), (Grass(245, 245), Grass(245, 245, 1), Grass(254, 254), Grass(270, 250)));
 
             Manager.RestorePublisherOriginalDetails("unknown");
             Assert.Equal((1, 0), (Grass(250, 250), Grass(270, 250)));

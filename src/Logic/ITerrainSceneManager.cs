@@ -13,8 +13,8 @@ namespace ElleLia.VF.Terrain.Logic
         NavMeshSurface NavMeshSurface { get; }
 
         /// <summary>
-        /// Clears grass under the colliders and saves layer 0 so it can be restored later by
-        /// publisher.
+        /// Clears grass under the colliders and saves every detail layer so it can be restored
+        /// later by publisher.
         /// </summary>
         void CutoffDetails(object p_publisher, BoxCollider[] p_colliders, float p_scale = 1f);
         void RestorePublisherOriginalDetails(object p_publisher);

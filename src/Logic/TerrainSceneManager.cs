@@ -22,7 +22,7 @@ namespace ElleLia.VF.Terrain.Logic
 
         private class CutoffDetailsData
         {
-            public Dictionary<BoxCollider, int[,]> CollidersToDetails { get; } = new();
+            public Dictionary<BoxCollider, int[][,]> CollidersToDetails { get; } = new();
             public float Scale { get; set; }
         }
 
@@ -79,7 +79,7 @@ namespace ElleLia.VF.Terrain.Logic
         }
 
         /// <summary>
-        /// Only detail layer 0 is saved, while clearing touches every prototype layer.
+        /// Every prototype layer is saved, as clearing touches every one of them.
         /// </summary>
         private void SaveOriginalDetails(CutoffDetailsData p_data)
         {
@@ -87,8 +87,13 @@ namespace ElleLia.VF.Terrain.Logic
             foreach (BoxCollider boxCollider in p_data.CollidersToDetails.Keys.ToArray())
             {
                 var detailsData = GetDetailsData(boxCollider, p_data.Scale);
-                var details = terData.GetDetailLayer(detailsData.PosX, detailsData.PosZ, detailsData.SizeX,
-                    detailsData.SizeZ, 0);
+                var details = new int[terData.detailPrototypes.Length][,];
+                for (int p = 0; p < details.Length; p++)
+                {
+                    details[p] = terData.GetDetailLayer(detailsData.PosX, detailsData.PosZ, detailsData.SizeX,
+                        detailsData.SizeZ, p);
+                }
+
                 p_data.CollidersToDetails[boxCollider] = details;
             }
         }
@@ -117,7 +122,10 @@ namespace ElleLia.VF.Terrain.Logic
 
                 // Restores into the same rectangle the snapshot came from, recomputed from the
                 // collider's current transform; if the collider moved, the patch lands elsewhere.
-                terData.SetDetailLayer(detailsData.PosX, detailsData.PosZ, 0, boxColliderToDetail.Value);
+                for (int p = 0; p < boxColliderToDetail.Value.Length; p++)
+                {
+                    terData.SetDetailLayer(detailsData.PosX, detailsData.PosZ, p, boxColliderToDetail.Value[p]);
+                }
             }
         }
 
@@ -252,9 +260,11 @@ namespace ElleLia.VF.Terrain.Logic
                 terrainLocalPos.z / MainTerrain.terrainData.size.z);
 
             // The position is normalized to 0 to 1 across the terrain and then scaled to alphamap
-            // cells.
-            var xCoord = Mathf.FloorToInt(mapPos.x * MainTerrain.terrainData.alphamapWidth);
-            var zCoord = Mathf.FloorToInt(mapPos.z * MainTerrain.terrainData.alphamapHeight);
+            // cells, clamped so a point on the far edge or outside reads the nearest edge cell.
+            var xCoord = Mathf.Clamp(Mathf.FloorToInt(mapPos.x * MainTerrain.terrainData.alphamapWidth), 0,
+                MainTerrain.terrainData.alphamapWidth - 1);
+            var zCoord = Mathf.Clamp(Mathf.FloorToInt(mapPos.z * MainTerrain.terrainData.alphamapHeight), 0,
+                MainTerrain.terrainData.alphamapHeight - 1);
 
             var alphamaps = MainTerrain.terrainData.GetAlphamaps(xCoord, zCoord, 1, 1);
 
