@@ -17,7 +17,7 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
     /// </summary>
     public class ChunksSceneManager : LogicManager<ISceneContainer>, IChunksSceneManager
     {
-        private readonly List<IChunkManager> _chunskManagers = new List<IChunkManager>(12);
+        private readonly List<IChunkManager> _chunkManagers = new List<IChunkManager>(12);
 
         internal static float _chunkSize = 128;
         internal static int _chunkDistance = 2;
@@ -73,7 +73,7 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
 
             // For each manager, activation runs before deactivation, and both run before the
             // update with the full current index set.
-            foreach (IChunkManager chunkManager in _chunskManagers)
+            foreach (IChunkManager chunkManager in _chunkManagers)
             {
                 chunkManager.ActivateChunks(chunksToActivate);
                 chunkManager.DeactivateChunks(chunksToDeactivate);
@@ -280,15 +280,15 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
         public void AddManager(IChunkManager p_chunkManager)
         {
             // A manager added twice is ignored, so it is never notified twice per tick.
-            if (_chunskManagers.Contains(p_chunkManager) == false)
+            if (_chunkManagers.Contains(p_chunkManager) == false)
             {
-                _chunskManagers.Add(p_chunkManager);
+                _chunkManagers.Add(p_chunkManager);
             }
         }
 
         public void RemoveManager(IChunkManager p_chunkManager)
         {
-            _chunskManagers.Remove(p_chunkManager);
+            _chunkManagers.Remove(p_chunkManager);
         }
     }
 }
