@@ -244,9 +244,7 @@ namespace ElleLia.VF.Terrain.Logic
             var detailsSizeZ = Mathf.CeilToInt((terrainSpaceMax.z - terrainSpaceMin.z) / terData.size.z *
                                                terData.detailHeight);
 
-            var detailsData =
-                new DetailsData() { PosX = detailsMinX, PosZ = detailsMinZ, SizeX = detailsSizeX, SizeZ = detailsSizeZ };
-            return detailsData;
+            return new DetailsData() { PosX = detailsMinX, PosZ = detailsMinZ, SizeX = detailsSizeX, SizeZ = detailsSizeZ };
         }
 
         /// <summary>

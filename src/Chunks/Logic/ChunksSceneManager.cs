@@ -57,8 +57,7 @@ namespace ElleLia.VF.Terrain.Chunks.Logic
 
         public ChunksHolder<TChunk> CreateChunkHolder<TChunk>() where TChunk : class, IChunk, new()
         {
-            var chunkHolder = new ChunksHolder<TChunk>(_chunkSize, _maxChunks);
-            return chunkHolder;
+            return new ChunksHolder<TChunk>(_chunkSize, _maxChunks);
         }
 
         public void TickElement()
